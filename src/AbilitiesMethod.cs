@@ -373,7 +373,9 @@ public class AbilitiesMethod : MonoBehaviour {
 
     void GoldExtraction(Data data) {
         data.collecting.level++;
-        data.contender.ResourceCollectStatusChange(1, 1, 1);
+        if(data.collecting.HaveResource()) {
+            data.contender.ResourceCollectStatusChange(1, 1, 1);
+        }
     }
 
     bool IsWizardAble(int value, Wizard wizard, out string text) {

@@ -449,7 +449,7 @@ public class Contender : MonoBehaviour {
         player.ui.CapabilityUpdate(this, groupId, false);
     }
 
-    public void TerrainReveal(Data data, int result) {
+    public void TerrainReveal(Data data, int result = 1) {
         if(player) {
             Info.fogOfWar.RevealStatic(data, result);
         }

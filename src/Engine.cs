@@ -24,6 +24,7 @@ public static class Engine {
 	public static void SceneLoad(int id) {
 		// Unfreezes time first, since a paused timeScale would carry into the loaded scene.
 		Time.timeScale = 1;
+		scene = id;
 		SceneManager.LoadScene(id);
 	}
 

@@ -83,7 +83,7 @@ public class MapInitializer : MonoBehaviour
             self.positionStart = o.position.ToVector2();
             self.resources = new Price(200, 50);
 
-            var array = self.race.building.Concat(self.race.unit).Concat(self.race.hero).ToArray();
+            var array = self.race.building.Concat<StatisticCommon>(self.race.unit).Concat(self.race.hero).ToArray();
             int arrayLength = array.Length;
             self.upgrade = new Upgrade[arrayLength];
             for (int j = 0; j < arrayLength; j++)

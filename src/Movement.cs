@@ -67,7 +67,7 @@ public class Movement : MonoBehaviour
         if (!attackPriorityOld) attack.AttackPreparing();
     }
 
-    public void MovementStart(List<Vector2> list, bool attack, Movement movement = null, bool auto = false)
+    public void MovementStart(List<Vector2> list, bool attack = true, Movement movement = null, bool auto = false)
     {
         if (!auto)
         {

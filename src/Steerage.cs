@@ -40,6 +40,8 @@ public class Steerage : MonoBehaviour
 	private void Update()
 	{
 		int touches = Input.touchCount;
+		if (touches == 0)
+			Myszka();
 		if (touches == 1)
 			TouchSingle();
 		else if (touches == 2)
