@@ -373,9 +373,7 @@ public class AbilitiesMethod : MonoBehaviour {
 
     void GoldExtraction(Data data) {
         data.collecting.level++;
-        if(data.collecting.HaveResource()) {
-            data.contender.ResourceCollectStatusChange(1, 1, 1);
-        }
+        data.contender.ResourceCollectStatusChange(1, 1, 1);
     }
 
     bool IsWizardAble(int value, Wizard wizard, out string text) {

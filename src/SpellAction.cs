@@ -90,16 +90,12 @@ public class Spell_Movement_Attack : SpellAction
 
     public override void ActionStart(Data data, SpellInfo info)
     {
-        if (!data.movement) return;
-
         data.movement.SpeedChangeEnable(movement);
         data.attack.SpeedChangeEnable(attack);
     }
 
     public override void ActionEnd(Data data, SpellInfo info)
     {
-        if (!data.movement) return;
-
         data.movement.SpeedChangeDisable(movement);
         data.attack.SpeedChangeDisable(attack);
     }
