@@ -201,6 +201,13 @@ namespace Example
                 var icons = ui.capabilityParent.Cast<Transform>().Where(o => o).Select(o => o.name);
                 text.Append("capabilities ").Append(string.Join(", ", icons)).Append('\n');
             }
+            var preview = Scenes.player.buildingModel;
+            if (preview)
+            {
+                var tiles = preview.GetComponentsInChildren<SpriteRenderer>();
+                text.Append("preview ").Append(contender.construction.Name).Append(' ').Append(Cell(preview.position))
+                    .Append(" red ").Append(tiles.Count(o => o.color.r > o.color.g)).Append('/').Append(tiles.Length).Append('\n');
+            }
             if (ui.trainingParent.activeSelf && ui.fabrication)
                 text.Append("training ").Append(string.Join(", ", ui.fabrication.queue.Select(o => o.GetInformation().Name)))
                     .Append(" belt ").Append(Mathf.RoundToInt(ui.trainingStateBelt.sizeDelta.x)).Append('\n');

@@ -126,6 +126,7 @@ namespace Example
             general.race = new[] { Races.Kingdom() };
 
             var canvasGra = New("Canvas").transform;
+            New("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
             var gameUI = New("GameUI", canvasGra);
             popup = New("Popup", canvasGra);
             var popupMenu = popup.AddComponent<PopupMenu>();
@@ -188,7 +189,7 @@ namespace Example
             Button("buildings", gameUI.transform, o => steerage.BuildingSelecAll());
             Button("build", gameUI.transform, o => steerage.ConstructionMenu());
             Button("group", gameUI.transform, o => steerage.GroupChoose(int.Parse(o)));
-            Button("training", gameUI.transform, o => steerage.TrainingCancel(int.Parse(o)));
+            Button("training", ui.trainingParent.transform, o => steerage.TrainingCancel(int.Parse(o)));
             Button("capability", gameUI.transform, o => steerage.CapabilityBeginning(Capability(o)));
 
             var subsoil = New("Subsoil", null, Terrain);
@@ -227,7 +228,7 @@ namespace Example
             var icons = new List<Transform>();
             foreach (Transform icon in ui.capabilityParent) if (icon) icons.Add(icon);
             if (int.TryParse(nameOrIndex, out int index)) return icons[index];
-            return icons.Find(o => o.name == nameOrIndex);
+            return icons.Find(o => o.name == nameOrIndex) ?? throw new ArgumentException("no icon " + nameOrIndex);
         }
 
         /// <summary>

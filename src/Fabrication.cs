@@ -26,7 +26,7 @@ public class Fabrication : MonoBehaviour
     {
         IProduction production = queue[id];
 
-        data.contender.resources.RePay(production.GetBuildingInfo());
+        data.contender.resources.RePay(production.GetInformation().GetBuildingInfo(data.contender));
         data.contender.ResourcesUpdate();
 
         queue.RemoveAt(id);
