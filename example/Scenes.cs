@@ -126,6 +126,7 @@ namespace Example
             general.race = new[] { Races.Kingdom() };
 
             var canvasGra = New("Canvas").transform;
+            New("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
             var gameUI = New("GameUI", canvasGra);
             popup = New("Popup", canvasGra);
             var popupMenu = popup.AddComponent<PopupMenu>();

@@ -1,6 +1,8 @@
+using System;
 using System.Collections.Generic;
 
 // The selected objects of one kind (one StatisticCommon).
+[Serializable]
 public class ArmyGroup {
     public int id;
     public List<Data> group;

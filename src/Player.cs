@@ -45,6 +45,7 @@ public class Player : MonoBehaviour
 	public void ArmySelectAll()
 	{
 		//Zaznaczenie wszystkich żołnierzy
+		WaypointEnd();
 		ArmySelectionEnd(contender.armyUnit.ToArray());
 	}
 
