@@ -1,7 +1,8 @@
+using System;
 using System.Collections.Generic;
 
 // The selected objects of one kind (one StatisticCommon).
-[System.Serializable]
+[Serializable]
 public class ArmyGroup {
     public int id;
     public List<Data> group;
