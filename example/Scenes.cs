@@ -170,6 +170,7 @@ namespace Example
             contender.player = player;
 
             steerage = New("Steerage").AddComponent<Steerage>();
+            New("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
             Button("apply", ui.capabilityOptions, o => steerage.ButtonApply());
             Button("cancel", ui.capabilityOptions, o => steerage.ButtonCancel());
             ui.capabilityOptions.gameObject.SetActive(false);
@@ -227,7 +228,7 @@ namespace Example
             var icons = new List<Transform>();
             foreach (Transform icon in ui.capabilityParent) if (icon) icons.Add(icon);
             if (int.TryParse(nameOrIndex, out int index)) return icons[index];
-            return icons.Find(o => o.name == nameOrIndex);
+            return icons.Find(o => o.name == nameOrIndex) ?? throw new ArgumentException("no icon " + nameOrIndex);
         }
 
         /// <summary>

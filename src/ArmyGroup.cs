@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 
 // The selected objects of one kind (one StatisticCommon).
+[System.Serializable]
 public class ArmyGroup {
     public int id;
     public List<Data> group;

@@ -30,7 +30,7 @@ public class Building: StatisticCommon, ICapability, IEconomy, IProduction
         {
             foreach (IProduction production in data.fabrication.queue)
             {
-                data.contender.resources.RePay(production.GetBuildingInfo());
+                data.contender.resources.RePay(production.GetInformation().GetBuildingInfo(data.contender));
             }
         }
         if (!data.undetectable)

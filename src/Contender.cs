@@ -306,7 +306,7 @@ public class Contender : MonoBehaviour {
         }
         Vector2 position = victim.transform.position.ToVector2();
         foreach(HeroStat heroCurrent in heroStat) {
-            if(Vector2.Distance(heroCurrent.data.transform.position.ToVector2(), position) < 20) {
+            if(heroCurrent.data && Vector2.Distance(heroCurrent.data.transform.position.ToVector2(), position) < 20) {
                 heroCurrent.Exp(victim);
             }
         }

@@ -92,6 +92,8 @@ public class Data : MonoBehaviour
             value *= 1 - (float)armor / (armor + 100);
         }
         HealthState(value);
+        // The killer's heroes nearby gain experience.
+        if (destruction && source) source.contender.HeroExp(this);
 
         if (!alarmBlock && IsHelpless() && source) Alarm(source);
     }

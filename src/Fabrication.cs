@@ -26,7 +26,7 @@ public class Fabrication : MonoBehaviour
     {
         IProduction production = queue[id];
 
-        data.contender.resources.RePay(production.GetBuildingInfo());
+        data.contender.resources.RePay(production.GetInformation().GetBuildingInfo(data.contender));
         data.contender.ResourcesUpdate();
 
         queue.RemoveAt(id);
@@ -80,6 +80,6 @@ public class Fabrication : MonoBehaviour
         production = queue[0];
         production.Begin(data);
         productionStart = Time.timeSinceLevelLoad;
-        Invoke("ProductionEnd", production.GetBuildingInfo().time);
+        Invoke("ProductionEnd", production.GetInformation().GetBuildingInfo(data.contender).time);
     }
 }

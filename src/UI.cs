@@ -151,7 +151,7 @@ public class UI : MonoBehaviour
 			if (fabrication.loop)
 			{
 				float time = Time.timeSinceLevelLoad - fabrication.productionStart;
-				float perc = time / fabrication.production.GetBuildingInfo().time;
+				float perc = time / fabrication.production.GetInformation().GetBuildingInfo(fabrication.data.contender).time;
 				trainingStateBelt.sizeDelta = new Vector2(740 * perc, 80);
 			}
 			if (fabrication.queue.Count == fabricationQueueAmount)
