@@ -80,6 +80,6 @@ public class Fabrication : MonoBehaviour
         production = queue[0];
         production.Begin(data);
         productionStart = Time.timeSinceLevelLoad;
-        Invoke("ProductionEnd", production.GetBuildingInfo().time);
+        Invoke("ProductionEnd", production.GetInformation().GetBuildingInfo(data.contender).time);
     }
 }

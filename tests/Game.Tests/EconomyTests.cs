@@ -55,7 +55,7 @@ namespace Game.Tests
             var game = Play.Match();
             var screen = game.Run("click 8 14", "press capability Paladin", "press capability Footman", "show");
             Assert.Contains("gold 50 wood 50 food 5/10\nmessage Not enough gold", screen);
-            Assert.Contains("capabilities Footman, Archer, Priest\ntraining Paladin belt 0", screen);
+            Assert.Contains("capabilities Footman, Archer, Priest\ntraining Paladin belt 3", screen);
             // The first hero is given back at the 150 gold it cost.
             Assert.Contains("gold 200 wood 50 food 0/10", game.Run("press training 0", "show"));
 
