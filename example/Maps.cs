@@ -65,7 +65,7 @@ namespace Example
                         var tree = Scenes.New("Tree", gameObject.transform, Scenes.Obstacle);
                         tree.transform.position = new Vector3(x, 0, z);
                         tree.AddComponent<Renderer>();
-                        trees.Add(new Tree { value = 6, gameObject = tree, position = new Vector2(x, z) });
+                        trees.Add(new Tree { value = 40, gameObject = tree, position = new Vector2(x, z) });
                         grid[x * Size + z] = true;
                     }
             map.tree = trees.ToArray();
@@ -78,7 +78,7 @@ namespace Example
             // The computer's building spots, 3x3 each with a lane between them, and its wood spots.
             map.aiBuilding = Spots(29, 29, 29, 33, 29, 37, 29, 41, 29, 45, 33, 29, 33, 33, 33, 37, 33, 41, 33, 45,
                 37, 29, 37, 33, 37, 37, 37, 41, 37, 45, 41, 37, 41, 47, 45, 47);
-            map.aiTree = Spots(43, 30, 43, 34);
+            map.aiTree = Spots(43, 26, 43, 30, 43, 34, 46, 36);
 
             // Units by race index: 0 Footman, 1 Archer, 2 Priest, 3 Catapult, 4 Gryphon.
             initializer.contenderInfo = new[] {

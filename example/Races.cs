@@ -288,7 +288,7 @@ namespace Example
             var race = new Race { Name = "Kingdom" };
             race.buildingField = Prefab(Scenes.New("Budowa"));
 
-            var castle = Statistic(new Building(), "Castle", 400, 150, 0, 60, BuildingPrefab("Castle", 1.5f, true, 1, 0), 1500, 5, 0);
+            var castle = Statistic(new Building(), "Castle", 400, 0, 0, 60, BuildingPrefab("Castle", 1.5f, true, 1, 0), 1500, 5, 0);
             castle.collecting = 1;
             castle.foodProduction = 10;
             castle.production = new[] { "Gold Extraction", "Fortress" };
@@ -366,7 +366,7 @@ namespace Example
             healGroup.prefab = effect;
             race.ability = new[] { healGroup };
 
-            var goldExtraction = Capability(new Amelioration(), "Gold Extraction", 100, 50, 20);
+            var goldExtraction = Capability(new Amelioration(), "Gold Extraction", 100, 0, 20);
             goldExtraction.limit = 2;
             race.amelioration = new[] { goldExtraction };
             race.improvement = new[] {

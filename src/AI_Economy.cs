@@ -343,6 +343,10 @@ public class AI_Economy : MonoBehaviour
             {
                 list = Info.map.aiGoldMine[data.collecting.GetGoldMine()];
             }
+            else if (data.undetectable)
+            {
+                list = Info.map.aiGoldMine[goldMineDream];
+            }
         }
         else if (Info.IsWoodBuilding(data.GetBuilding()))
         {

@@ -17,6 +17,8 @@ public class Making : MonoBehaviour {
 	float time;
 
 	void Update() {
+		// A site destroyed this frame stays until the frame ends; it must not die twice.
+		if (data.destruction) return;
 		float baseHealthPerSecond = building.healthPerSecond;
 		float healthPerSecond = baseHealthPerSecond * Time.deltaTime;
 		health += healthPerSecond;

@@ -1,0 +1,107 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    // Job 13: the computer plays its plan; then the plan's targets over time, the production tree's
+    // order and requirements, and what a building site lost while it rises gives back.
+    public class ComputerTests
+    {
+        static AI_Economy Economy => Play.Side(1).ai.economy;
+
+        static (int food, int gold, int wood, int army) Targets()
+        {
+            return (Economy.foodLimitTarget, Economy.goldExtractionTarget, Economy.woodExtractionTarget, Play.Side(1).ai.army.foodTarget);
+        }
+
+        /// <summary>The computer's buildings in the order it placed them, but for those named.</summary>
+        static string[] Placed(params string[] skip)
+        {
+            return Play.Side(1).armyBuilding.Skip(1).Select(o => o.statistic.Name).Where(o => !skip.Contains(o)).ToArray();
+        }
+
+        /// <summary>A match against the plan in which the computer never lacks gold or wood.</summary>
+        static Example.Commands Rich(int plan)
+        {
+            var game = Play.Match(plan);
+            Play.Side(1).resources = new Price(100000, 100000);
+            return game;
+        }
+
+        [Fact]
+        public void TheComputerBuildsGathersResearchesTrainsAndMarchesOnThePlayersMine()
+        {
+            var screen = Play.Match(0).Run("wait 310", "show");
+            // Plan 0's first towers and barracks, sawmills up to its wood target and, once two Gold
+            // Extractions fill its castle, a second castle at the free mine.
+            foreach (var building in new[] { "Guard Tower 36,40", "Guard Tower 40,36", "Barracks 41,47", "Sawmill 43,26", "Sawmill 46,36", "Castle 21,40" })
+                Assert.Contains("1 " + building, screen);
+            Assert.Equal(3, Play.Find(1, "Castle").collecting.level);
+            Assert.True(Play.Side(1).resources.wood > 100);
+            Assert.Contains("1 Archer", screen);
+            Assert.Equal(Info.grid.GridNearPoint(Info.map.goldMine[0].position), Play.Side(1).ai.army.lastAttackPosition);
+        }
+
+        [Fact]
+        public void ThePlansTargetsRiseWithTheItemsOfItsTreeAndFarmsFollowTheFoodTarget()
+        {
+            // Plan 1: gold 3 from the start, 6 after one item of the tree and 12 after four; wood
+            // 0, 3, 4; food 40 after four items and 80 after five; the army marches 2 below it.
+            var game = Rich(1);
+            Assert.Equal((0, 3, 0, -2), Targets());
+            game.Run("wait 0.25");
+            Assert.Equal((0, 6, 3, -2), Targets());
+            game.Run("wait 1.25");
+            Assert.Equal(new[] { "Barracks", "Blacksmith", "Barracks", "Workshop" }, Placed("Sawmill", "Farm"));
+            Assert.Equal((40, 12, 4, 38), Targets());
+            // Farms and sawmills are no items of the tree; three farms bring the castle's 10 to the
+            // food target before the fifth item.
+            game.Run("wait 1");
+            Assert.Equal(new[] { "Barracks", "Blacksmith", "Barracks", "Workshop", "Farm", "Farm", "Farm", "Guard Tower" }, Placed("Sawmill"));
+            Assert.Equal((80, 12, 4, 78), Targets());
+        }
+
+        [Fact]
+        public void TheTreeIsBuiltInOrderAndAModernisationAsksForItsMakerFirst()
+        {
+            var game = Rich(2);
+            Building Named(string name) => Play.Side(1).race.building.First(o => o.Name == name);
+            // No Guard Tower stands: the Tower asks for one; the castle stands: the Fortress asks for
+            // nothing; a building that is no modernisation asks for nothing.
+            Assert.Same(Named("Guard Tower"), Named("Tower").EconomyNecessary(Economy));
+            Assert.Null(Named("Fortress").EconomyNecessary(Economy));
+            Assert.Null(Named("Workshop").EconomyNecessary(Economy));
+
+            // Plan 2: Barracks, Barracks, Blacksmith, Tower, Barracks, Guard Tower, Guard Tower. The
+            // Tower's Guard Tower is placed in its turn and the tree goes on while it rises.
+            game.Run("wait 3");
+            Assert.Equal(new[] { "Barracks", "Barracks", "Blacksmith", "Guard Tower", "Barracks" }, Placed("Sawmill", "Farm"));
+            game.Run("wait 10");
+            Assert.Equal(3, Placed().Count(o => o == "Guard Tower"));
+            // The first Guard Tower stands at 20 s and turns into the Tower.
+            Assert.Contains("modernising", game.Run("wait 12", "show"));
+            Assert.Contains("1 Tower", game.Run("wait 20", "show"));
+            Assert.Equal(2, Placed().Count(o => o == "Guard Tower"));
+        }
+
+        [Fact]
+        public void ACastleSiteLostWhileItRisesGivesItsSpotBackToItsMineOnce()
+        {
+            var game = Rich(1);
+            game.Run("wait 72");
+            // Its castle's extraction is full: it raises a second castle at the free mine's one spot.
+            var site = Play.Side(1).armyBuilding.Last(o => o.statistic.Name == "Castle");
+            Assert.True(site.undetectable);
+            var mine = Info.map.goldMine.First(o => o.position == new Vector2(25, 40));
+            Assert.Empty(Info.map.aiGoldMine[mine]);
+            int spots = Info.map.aiBuilding.Count;
+            // Lost in the frame, it is gone at the frame's end; the spot comes back to the mine once.
+            site.HealthState(-5000);
+            game.Run("wait 0.02");
+            Assert.Equal(new[] { new Vector2(21, 40) }, Info.map.aiGoldMine[mine]);
+            Assert.Equal(spots, Info.map.aiBuilding.Count);
+            Assert.Contains("1 Castle 21,40", game.Run("wait 1", "show"));
+        }
+    }
+}
