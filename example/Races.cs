@@ -187,7 +187,6 @@ namespace Example
             statistic.attackTime = attackTime;
             statistic.ability = new string[0];
             statistic.production = new string[0];
-            statistic.requirement = new string[0];
             return statistic;
         }
 
