@@ -85,7 +85,7 @@ public class Contender : MonoBehaviour {
                 delta = point;
             }
             List<Vector2> currentPath = new List<Vector2>(path);
-            if(!Info.grid.PathFind(unit.transform.position, lastPoint)) {
+            if(Info.grid.PathFind(unit.transform.position, lastPoint)) {
                 Info.grid.path.AddRange(currentPath);
                 currentPath = Info.grid.path;
             }

@@ -88,6 +88,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void EachMarchingUnitGoesRoundBlockedCellsToTheGroupsPath()
+        {
+            var game = Play.Match();
+            // Two footmen on either side of the player's gold mine (cells 12-13 x 8-9).
+            var footmen = new[] { New(0, 0, 11, 8), New(0, 0, 14.5f, 8.5f) };
+            game.Run("select 10.5 7.5 15 9", "click 3 8 R");
+            for (int i = 0; i < 100; i++)
+            {
+                game.Run("wait 0.1");
+                Assert.All(footmen, o => Assert.False(Info.grid.GridCheck(o.transform.position + new Vector3(0.5f, 0, 0.5f))));
+            }
+            Assert.All(footmen, o => Assert.False(o.movement.move));
+            Assert.All(footmen, o => Assert.InRange(o.transform.position.x, 1.5f, 4.5f));
+        }
+
+        [Fact]
         public void TheFormationPutsMeleeAndFlyersInFrontRangedBehindAndTheRestLast()
         {
             var game = Play.Match();
