@@ -184,12 +184,14 @@ namespace Example
                     text.Append("option ").Append(row.name).Append(' ').Append(row.GetComponentInChildren<UnityEngine.UI.Text>().text).Append('\n');
                 return text.ToString();
             }
-            if (!Scenes.controller) return "";
+            // While the match loads its initializer has not run yet and the screen holds nothing.
+            if (!Scenes.controller || Info.controller != Scenes.controller) return "";
             var ui = Scenes.ui;
             var contender = Scenes.player.contender;
             text.Append("gold ").Append(ui.resources[0].text).Append(" wood ").Append(ui.resources[1].text)
                 .Append(" food ").Append(ui.resources[2].text).Append('\n');
-            if (ui.communique.text.Length > 0 && ui.communique.color.a > 0) text.Append("message ").Append(ui.communique.text).Append('\n');
+            // The message shows while its alpha is above 0 of 255: the fade's last step leaves a hair above 0.
+            if (ui.communique.text.Length > 0 && Mathf.RoundToInt(ui.communique.color.a * 255) > 0) text.Append("message ").Append(ui.communique.text).Append('\n');
             text.Append("paused ").Append(Scenes.popup.activeSelf ? "yes" : "no")
                 .Append(" camera ").Append(Cell(Scenes.camera.transform.position))
                 .Append(" shadows ").Append(Scenes.light.shadows).Append('\n');

@@ -26,6 +26,8 @@ namespace Game.Tests
             screen = game.Run("wait 15.5", "show");
             Assert.Contains("food 0/20", screen);
             Assert.Contains("0 Farm 12,4 400/400\n", screen);
+            // The messages have faded out.
+            Assert.DoesNotContain("message", screen);
             Assert.Contains("Farm", Play.Side(0).complited);
         }
 

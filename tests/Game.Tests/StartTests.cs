@@ -37,7 +37,10 @@ namespace Game.Tests
                 Assert.Contains("gold 200", game.Run("wait 0.1", "show"));
                 Assert.Equal(plan, Info.aiType);
             }
-            Play.Menu().Run("press play", "press random", "wait 0.1");
+            // While the match loads the screen holds nothing.
+            var random = Play.Menu();
+            Assert.Equal("", random.Run("press play", "press random", "show"));
+            random.Run("wait 0.1");
             Assert.InRange(Info.aiType, 0, 2);
         }
 
