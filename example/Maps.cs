@@ -83,7 +83,8 @@ namespace Example
             // Units by race index: 0 Footman, 1 Archer, 2 Priest, 3 Catapult, 4 Gryphon.
             initializer.contenderInfo = new[] {
                 Contender(0, 8, 8, 0, 13, 13, 0, 14, 13, 0, 15, 13, 1, 13, 15, 1, 14, 15, 2, 15, 15, 3, 16, 15, 4, 17, 14),
-                Contender(1, 42, 42, 0, 39, 39, 0, 40, 39)
+                // The computer's army is the player's, mirrored round the map's centre.
+                Contender(1, 42, 42, 0, 37, 37, 0, 36, 37, 0, 35, 37, 1, 37, 35, 1, 36, 35, 2, 35, 35, 3, 34, 35, 4, 33, 36)
             };
             initializer.contenderInfo[0].building.Add(new ContenderInfo.ArmyInfo(3, new Vector3(8, 0, 14), 0));
             return gameObject;

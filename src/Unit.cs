@@ -17,7 +17,7 @@ public class Unit : StatisticCommon, IEconomy, IProduction
 
     public override void Create(Contender contender, Vector3 position)
     {
-        Creation.UnitNew(this, contender, position);
+        Creation.UnitNewFood(this, contender, position);
     }
 
     public virtual void CreateStart(Data data)

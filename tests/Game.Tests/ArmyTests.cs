@@ -57,14 +57,14 @@ namespace Game.Tests
         [Fact]
         public void ClickingAnEnemyAttacksItAndItsDeathLeavesACorpseForAWhile()
         {
-            var game = Play.Match();
-            var enemy = Units(1, "Footman")[0];
-            game.Run("select 12.5 12.5 15.5 13.5", "click 39 39");
+            var game = Play.Match(computerArmy: false);
+            var enemy = New(1, 0, 25, 25);
+            game.Run("select 12.5 12.5 15.5 13.5", "click 25 25");
             Assert.All(Units(0, "Footman"), o => Assert.Equal(enemy, o.attack.target));
             game.Run("wait 15");
             Assert.False(enemy);
             var corpse = Info.controller.corpse[0];
-            Assert.Contains("corpses 2", game.Run("show"));
+            Assert.Contains("corpses 1", game.Run("show"));
             game.Run("wait 62");
             Assert.False(corpse);
         }
@@ -115,12 +115,12 @@ namespace Game.Tests
         [Fact]
         public void WithRTheSelectionMarchesOnUnderAttackAndFightsOnArrival()
         {
-            var game = Play.Match();
-            game.Run("select 12.5 12.5 15.5 13.5", "click 30 30 R", "wait 8");
+            var game = Play.Match(computerArmy: false);
+            game.Run("select 12.5 12.5 15.5 13.5", "click 30 30 R", "wait 8.5");
             var footmen = Units(0, "Footman");
             Assert.Contains(footmen, o => o.health < 120);
             Assert.All(footmen, o => Assert.True(o.movement.move && !o.attack.attack));
-            game.Run("wait 3");
+            game.Run("wait 1.5");
             Assert.Contains(footmen, o => o.attack.attack);
         }
 

@@ -30,17 +30,23 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheComputerBuildsGathersResearchesTrainsAndMarchesOnThePlayersMine()
+        public void EachPlanBuildsGathersAndResearchesAgainstAnIdlePlayerAndPlansOneAndTwoTakeItsBase()
         {
             var screen = Play.Match(0).Run("wait 310", "show");
             // Plan 0's first towers and barracks, sawmills up to its wood target and, once two Gold
             // Extractions fill its castle, a second castle at the free mine.
-            foreach (var building in new[] { "Guard Tower 36,40", "Guard Tower 40,36", "Barracks 41,47", "Sawmill 43,26", "Sawmill 46,36", "Castle 21,40" })
+            foreach (var building in new[] { "Castle 42,42", "Guard Tower 36,40", "Guard Tower 40,36", "Barracks 41,47", "Sawmill 43,26", "Sawmill 46,36", "Castle 21,40" })
                 Assert.Contains("1 " + building, screen);
             Assert.Equal(3, Play.Find(1, "Castle").collecting.level);
             Assert.True(Play.Side(1).resources.wood > 100);
-            Assert.Contains("1 Archer", screen);
-            Assert.Equal(Info.grid.GridNearPoint(Info.map.goldMine[0].position), Play.Side(1).ai.army.lastAttackPosition);
+            for (int plan = 1; plan < 3; plan++)
+            {
+                var game = Play.Match(plan);
+                Assert.Contains("1 Castle 42,42", game.Run("wait 300", "show"));
+                Assert.True(Play.Side(1).armyBuilding.Count(o => o) > 1);
+                // The army it trains then takes the player's base.
+                Assert.DoesNotContain("\n0 ", game.Run("wait 300", "show"));
+            }
         }
 
         [Fact]

@@ -12,7 +12,7 @@ namespace Game.Tests
         [Fact]
         public void BuildShowsThePreviewRefusesBadPlacesRefundsAndRaisesAFarm()
         {
-            var game = Play.Match();
+            var game = Play.Match(computerArmy: false);
             Assert.Contains("capabilities Castle, Sawmill, Farm, Barracks", game.Run("press build", "show"));
             // Over the castle four of the farm's nine tiles are red.
             Assert.Contains("preview Farm 9,9 red 4/9", game.Run("press capability Farm", "click 9 9", "show"));
@@ -24,7 +24,7 @@ namespace Game.Tests
             Assert.Contains("0 Farm 12,4 2/400 building", screen);
             Assert.Contains("message Not enough gold", game.Run("press build", "press capability Barracks", "show"));
             screen = game.Run("wait 15.5", "show");
-            Assert.Contains("food 0/20", screen);
+            Assert.Contains("food 10/20", screen);
             Assert.Contains("0 Farm 12,4 400/400\n", screen);
             // The messages have faded out.
             Assert.DoesNotContain("message", screen);
@@ -54,18 +54,19 @@ namespace Game.Tests
         [Fact]
         public void TrainingQueuesUnitsAndAHeroCancelRefundsAndTheUnitAppears()
         {
-            var game = Play.Match();
+            var game = Play.Match(computerArmy: false);
+            Play.Farm();
             var screen = game.Run("click 8 14", "press capability Paladin", "press capability Footman", "show");
-            Assert.Contains("gold 50 wood 50 food 5/10\nmessage Not enough gold", screen);
+            Assert.Contains("gold 50 wood 50 food 15/20\nmessage Not enough gold", screen);
             Assert.Contains("capabilities Footman, Archer, Priest\ntraining Paladin belt 3", screen);
             // The first hero is given back at the 150 gold it cost.
-            Assert.Contains("gold 200 wood 50 food 0/10", game.Run("press training 0", "show"));
+            Assert.Contains("gold 200 wood 50 food 10/20", game.Run("press training 0", "show"));
 
             screen = game.Run("press capability Footman", "press capability Footman", "press capability Archer", "wait 5", "show");
-            Assert.Contains("gold 35 wood 30 food 3/10", screen);
+            Assert.Contains("gold 35 wood 30 food 13/20", screen);
             Assert.Contains("training Footman, Footman, Archer belt 3", screen);
             Assert.Equal(3, Scenes.ui.trainingImage.Count(o => o.gameObject.activeSelf));
-            Assert.Contains("gold 95 wood 30 food 2/10", game.Run("press training 1", "show"));
+            Assert.Contains("gold 95 wood 30 food 12/20", game.Run("press training 1", "show"));
             Assert.Contains("training Archer belt", game.Run("wait 5.1", "show"));
             Assert.Equal(9, Play.Side(0).armyUnit.Count);
         }
@@ -73,7 +74,8 @@ namespace Game.Tests
         [Fact]
         public void TheRallyPointSendsNewUnitsToAPointOrAfterAnOwnUnit()
         {
-            var game = Play.Match();
+            var game = Play.Match(computerArmy: false);
+            Play.Farm();
             game.Run("press buildings", "click 10 20", "press capability Footman");
             Assert.Contains("0 Footman 10,20 120/120\n", game.Run("wait 15", "show"));
 
@@ -89,7 +91,7 @@ namespace Game.Tests
         [Fact]
         public void ResearchImprovesOnceGoldExtractionRaisesTheYieldAndFortressKeepsQueueAndHealth()
         {
-            var game = Play.Match();
+            var game = Play.Match(computerArmy: false);
             Play.Side(0).resources = new Price(2000, 2000);
             Play.Find(0, "Castle").HealthState(-100);
             game.Run("click 8 8", "press capability Fortress", "press capability Gold Extraction");
@@ -161,7 +163,7 @@ namespace Game.Tests
         [Fact]
         public void TheQueueRefundsACancelStartsTheNextAnewAndRefusesPastItsLimit()
         {
-            var game = Play.Match();
+            var game = Play.Match(computerArmy: false);
             var side = Play.Side(0);
             side.resources = new Price(1000, 0);
             game.Run("click 8 14");

@@ -9,14 +9,6 @@ namespace Game.Tests
     // Job 12: heroes, their levels and every spell, cast through the capability icons.
     public class HeroTests
     {
-        // A match whose computer sends no army out, so that the units made here stay where they are.
-        static Commands Match()
-        {
-            var game = Play.Match();
-            UnityEngine.Object.DestroyImmediate(Play.Side(1).ai.army);
-            return game;
-        }
-
         // A unit made as training makes it.
         static Data Spawn(int side, string name, float x, float z)
         {
@@ -56,6 +48,7 @@ namespace Game.Tests
         public void AHeroIsTrainedLevelsUpAndCastsItsSpells()
         {
             var game = Play.Match();
+            Play.Farm();
             // The first hero costs 150 gold (given back when cancelled) and comes in 10 s.
             Assert.Contains("gold 50 ", game.Run("click 8 14", "press capability Paladin", "show"));
             Assert.Contains("gold 200 ", game.Run("press training 0", "show"));
@@ -127,7 +120,7 @@ namespace Game.Tests
         [Fact]
         public void ImmortalityAndSlowStartAndEndWithTheirTime()
         {
-            var game = Match();
+            var game = Play.Match(computerArmy: false);
             var paladin = Spawn(0, "Paladin", 5, 40);
             Select(game, paladin);
             game.Run("press capability Holy Shield");
@@ -168,7 +161,7 @@ namespace Game.Tests
         [Fact]
         public void DamageSpellsHitTheEnemiesInTheirReach()
         {
-            var game = Match();
+            var game = Play.Match(computerArmy: false);
             // Blizzard: three waves of 20 + 10 on the enemies within 3 of the point. The targets fly,
             // out of the caster's own attack, and the casters are immortal, so nothing else fights.
             var archmage = Spawn(0, "Archmage", 40, 10);
@@ -212,7 +205,7 @@ namespace Game.Tests
         [Fact]
         public void ResurrectionRaisesOwnBodiesAndTheSummonLeavesAfterItsTime()
         {
-            var game = Match();
+            var game = Play.Match(computerArmy: false);
             // Resurrection: up to 2 + 1 own bodies within 6 rise again.
             var paladin = Spawn(0, "Paladin", 14, 11);
             Level(paladin, 6);
@@ -245,7 +238,7 @@ namespace Game.Tests
         [Fact]
         public void TheChecksAnswerAndTheCasterWalksIntoRangeFirst()
         {
-            var game = Match();
+            var game = Play.Match(computerArmy: false);
             var pyromancer = Spawn(0, "Pyromancer", 5, 22);
             var paladin = Spawn(0, "Paladin", 5, 24);
             var enemy = Spawn(1, "Gryphon", 5, 27);

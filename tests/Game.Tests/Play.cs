@@ -24,13 +24,21 @@ namespace Game.Tests
             return Program.Start();
         }
 
-        public static Commands Match(int plan = 0)
+        /// <summary>A match against the plan; without the computer's army it sends no army out.</summary>
+        public static Commands Match(int plan = 0, bool computerArmy = true)
         {
             var game = Menu();
             game.Execute("press play");
             game.Execute("press plan " + plan);
             game.Execute("wait 0.1");
+            if (!computerArmy) Object.DestroyImmediate(Side(1).ai.army);
             return game;
+        }
+
+        /// <summary>A farm standing beside the player's castle, as the map's buildings stand, for room to train.</summary>
+        public static void Farm()
+        {
+            Side(0).race.building[2].Create(Side(0), new Vector3(12, 0, 4));
         }
 
         /// <summary>Runs the lines and returns the last one's output.</summary>

@@ -55,16 +55,20 @@ namespace Game.Tests
         [Fact]
         public void TheMatchStartsWithBothSidesMapAndFog()
         {
-            var screen = Play.Match().Run("show");
-            Assert.Contains("gold 200 wood 50 food 0/10", screen);
+            var game = Play.Match();
+            var screen = game.Run("show");
+            Assert.Contains("gold 200 wood 50 food 10/10", screen);
             Assert.Contains("0 Castle 8,8 1500/1500", screen);
             Assert.Contains("0 Barracks 8,14 1000/1000", screen);
             Assert.Contains("1 Castle 42,42 1500/1500", screen);
-            Assert.Equal(8, Play.Side(0).armyUnit.Count);
+            Assert.All(Info.controller.contender, o => Assert.Equal(8, o.armyUnit.Count));
             Assert.Contains("mines 4 trees 30", screen);
             // The fog is lifted around the player's castle and lies over the computer's.
             Assert.False(Info.fogOfWar.Check(new Vector3(8, 0, 8)));
             Assert.True(Info.fogOfWar.Check(new Vector3(42, 0, 42)));
+            // A dead starting unit gives back its food.
+            Play.Find(0, "Footman").Health(null, -1000);
+            Assert.Contains("food 9/10", game.Run("wait 0.1", "show"));
         }
 
         [Fact]
