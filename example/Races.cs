@@ -303,16 +303,16 @@ namespace Example
             var workshop = Statistic(new Building(), "Workshop", 150, 80, 0, 30, BuildingPrefab("Workshop", 1.5f, true, 0, 0), 800, 3, 0);
             workshop.production = new[] { "Gryphon" };
             workshop.requirement = new[] { "Blacksmith" };
-            var guardTower = Statistic(new Building(), "Guard Tower", 100, 40, 0, 20, BuildingPrefab("Guard Tower", 1f, true, 0, Scenes.Detector), 500, 4, 12, 5, 1);
-            guardTower.production = new[] { "Tower" };
-            var tower = Statistic(new Building(), "Tower", 120, 60, 0, 20, BuildingPrefab("Tower", 1f, true, 0, Scenes.DetectorAir), 700, 5, 20, 6, 1);
-            tower.requirement = new[] { "Blacksmith" };
+            var tower = Statistic(new Building(), "Tower", 100, 40, 0, 20, BuildingPrefab("Tower", 1f, true, 0, Scenes.Detector), 500, 4, 12, 5, 1);
+            tower.production = new[] { "Guard Tower" };
+            var guardTower = Statistic(new Building(), "Guard Tower", 120, 60, 0, 20, BuildingPrefab("Guard Tower", 1f, true, 0, Scenes.DetectorAir), 700, 5, 20, 6, 1);
+            guardTower.requirement = new[] { "Blacksmith" };
             var fortress = Statistic(new Building(), "Fortress", 300, 150, 0, 30, BuildingPrefab("Fortress", 1.5f, true, 1, 0), 2500, 8, 0);
             fortress.collecting = 1;
             fortress.foodProduction = 10;
             fortress.production = new[] { "Gold Extraction" };
             fortress.requirement = new[] { "Barracks" };
-            race.building = new[] { castle, sawmill, farm, barracks, blacksmith, workshop, guardTower, tower, fortress };
+            race.building = new[] { castle, sawmill, farm, barracks, blacksmith, workshop, tower, guardTower, fortress };
             race.constructionId = new[] { 0, 1, 2, 3, 4, 5, 6 };
 
             var footman = Statistic(new Unit(), "Footman", 60, 0, 1, 10, UnitPrefab("Footman", false, Scenes.Detector), 120, 2, 10);

@@ -30,18 +30,21 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void EachPlanBuildsGathersAndResearchesAgainstAnIdlePlayerAndPlansOneAndTwoTakeItsBase()
+        public void EachPlanBuildsGathersAndResearchesAgainstAnIdlePlayerAndTakesItsBase()
         {
-            var screen = Play.Match(0).Run("wait 310", "show");
-            // Plan 0's first towers and barracks, sawmills up to its wood target and, once two Gold
-            // Extractions fill its castle, a second castle at the free mine.
-            foreach (var building in new[] { "Castle 42,42", "Guard Tower 36,40", "Guard Tower 40,36", "Barracks 41,47", "Sawmill 43,26", "Sawmill 46,36", "Castle 21,40" })
+            var game = Play.Match(0);
+            var screen = game.Run("wait 310", "show");
+            // Plan 0's first towers, sawmills up to its wood target and, once two Gold Extractions
+            // fill its castle, a second castle at the free mine.
+            foreach (var building in new[] { "Castle 42,42", "Guard Tower 36,40", "Tower 40,36", "Sawmill 43,26", "Sawmill 46,36", "Castle 21,40" })
                 Assert.Contains("1 " + building, screen);
             Assert.Equal(3, Play.Find(1, "Castle").collecting.level);
             Assert.True(Play.Side(1).resources.wood > 100);
+            // Its army target comes once its tree stands; the army it trains then takes the player's base.
+            Assert.DoesNotContain("\n0 ", game.Run("wait 590", "show"));
             for (int plan = 1; plan < 3; plan++)
             {
-                var game = Play.Match(plan);
+                game = Play.Match(plan);
                 Assert.Contains("1 Castle 42,42", game.Run("wait 300", "show"));
                 Assert.True(Play.Side(1).armyBuilding.Count(o => o) > 1);
                 // The army it trains then takes the player's base.
@@ -62,9 +65,9 @@ namespace Game.Tests
             Assert.Equal(new[] { "Barracks", "Blacksmith", "Barracks", "Workshop" }, Placed("Sawmill", "Farm"));
             Assert.Equal((40, 12, 4, 38), Targets());
             // Farms and sawmills are no items of the tree; three farms bring the castle's 10 to the
-            // food target before the fifth item.
+            // food target before the fifth item, a Guard Tower, which first places a Tower.
             game.Run("wait 1");
-            Assert.Equal(new[] { "Barracks", "Blacksmith", "Barracks", "Workshop", "Farm", "Farm", "Farm", "Guard Tower" }, Placed("Sawmill"));
+            Assert.Equal(new[] { "Barracks", "Blacksmith", "Barracks", "Workshop", "Farm", "Farm", "Farm", "Tower" }, Placed("Sawmill"));
             Assert.Equal((80, 12, 4, 78), Targets());
         }
 
@@ -73,22 +76,22 @@ namespace Game.Tests
         {
             var game = Rich(2);
             Building Named(string name) => Play.Side(1).race.building.First(o => o.Name == name);
-            // No Guard Tower stands: the Tower asks for one; the castle stands: the Fortress asks for
+            // No Tower stands: the Guard Tower asks for one; the castle stands: the Fortress asks for
             // nothing; a building that is no modernisation asks for nothing.
-            Assert.Same(Named("Guard Tower"), Named("Tower").EconomyNecessary(Economy));
+            Assert.Same(Named("Tower"), Named("Guard Tower").EconomyNecessary(Economy));
             Assert.Null(Named("Fortress").EconomyNecessary(Economy));
             Assert.Null(Named("Workshop").EconomyNecessary(Economy));
 
-            // Plan 2: Barracks, Barracks, Blacksmith, Tower, Barracks, Guard Tower, Guard Tower. The
-            // Tower's Guard Tower is placed in its turn and the tree goes on while it rises.
+            // Plan 2: Barracks, Barracks, Blacksmith, Tower, Barracks, Guard Tower, Guard Tower. Each
+            // Guard Tower places a Tower in its turn while none stands idle, and the tree goes on.
             game.Run("wait 3");
-            Assert.Equal(new[] { "Barracks", "Barracks", "Blacksmith", "Guard Tower", "Barracks" }, Placed("Sawmill", "Farm"));
+            Assert.Equal(new[] { "Barracks", "Barracks", "Blacksmith", "Tower", "Barracks" }, Placed("Sawmill", "Farm"));
             game.Run("wait 10");
-            Assert.Equal(3, Placed().Count(o => o == "Guard Tower"));
-            // The first Guard Tower stands at 20 s and turns into the Tower.
+            Assert.Equal(3, Placed().Count(o => o == "Tower"));
+            // The first Tower stands at 20 s and turns into a Guard Tower.
             Assert.Contains("modernising", game.Run("wait 12", "show"));
-            Assert.Contains("1 Tower", game.Run("wait 20", "show"));
-            Assert.Equal(2, Placed().Count(o => o == "Guard Tower"));
+            Assert.Contains("1 Guard Tower", game.Run("wait 20", "show"));
+            Assert.Equal(2, Placed().Count(o => o == "Tower"));
         }
 
         [Fact]
