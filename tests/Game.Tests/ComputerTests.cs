@@ -40,7 +40,8 @@ namespace Game.Tests
                 Assert.Contains("1 " + building, screen);
             Assert.Equal(3, Play.Find(1, "Castle").collecting.level);
             Assert.True(Play.Side(1).resources.wood > 100);
-            // Its army target comes once its tree stands; the army it trains then takes the player's base.
+            // Its army target comes once its tree stands; the army it trains then takes the player's
+            // base.
             Assert.DoesNotContain("\n0 ", game.Run("wait 590", "show"));
             for (int plan = 1; plan < 3; plan++)
             {
