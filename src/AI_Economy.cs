@@ -495,6 +495,6 @@ internal class ProductionLostComparator : IComparer<ProductionLost>
 {
     public int Compare(ProductionLost x, ProductionLost y)
     {
-        return x.id > y.id ? 1 : -1;
+        return x.id.CompareTo(y.id);
     }
 }

@@ -80,7 +80,7 @@ public class AbilitiesMethod : MonoBehaviour {
                 return;
             }
         }
-        if(distanceMin > data.statistic.attackRange) {
+        if(distanceMin > ability.AbilityRange(data)) {
             if(target.transform) {
                 data.movement.FollowStart(target.transform.GetComponent<Movement>(), false);
             }

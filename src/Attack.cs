@@ -92,14 +92,14 @@ public class Attack : MonoBehaviour
 
     IEnumerator AttackProcess()
     {
-        float range = this.range + target.statistic.size;
-
         while (true)
         {
             if (IsTargetMissing())
             {
                 break;
             }
+            // AttackPossibility may switch the target, so its size is read each pass.
+            float range = this.range + target.statistic.size;
 
             if (movement)
             {
@@ -290,7 +290,7 @@ public class Attack : MonoBehaviour
         {
             AttackStart(data);
         }
-        data.OrderNew();
+        this.data.OrderNew();
     }
 
     public void Upgrade(float value)

@@ -47,18 +47,17 @@ public class Grid : MonoBehaviour {
 	public Vector2 GridNearPoint(Vector2 point) {
 		int count = 0;
 		while (true) {
-			int minZ = 0;
-			// Each pass tests only x = count with z = 0, so the result is the first free cell at
-			// or to the +x side of the point on its row: for (5,7) with cells 5 and 6 blocked it
-			// returns (7,7).
-			for (int x = count;x<=count;x++) {
+			// Each pass tests the cells count steps away (|x| + |z| == count), from the -x side
+			// on: for (5,7) with (5,7) and (6,7) blocked it returns (4,7).
+			for (int x = -count;x<=count;x++) {
+				int minZ = count - Mathf.Abs(x);
 				int newX = (int)point.x + x;
 				if (IsOutOfRangeX(newX)) {
 					continue;
 				}
-				for (int z = minZ;z<=minZ;z++) {
+				for (int z = -minZ;z<=minZ;z++) {
 					int newZ = (int)point.y + z;
-					if (IsOutOfRangeZ(newZ) || (x != count && z != minZ)) {
+					if (IsOutOfRangeZ(newZ) || (x != count && Mathf.Abs(z) != minZ)) {
 						continue;
 					}
 					if (map.grid[newX, newZ]) {
@@ -66,7 +65,6 @@ public class Grid : MonoBehaviour {
 					}
 					return new Vector2(newX, newZ);
 				}
-				minZ -= (int)Mathf.Sign(x);
 			}
 			count++;
 		}

@@ -48,6 +48,8 @@ public class MissileCannon : MonoBehaviour
         Destroy(model.gameObject);
         Destroy(gameObject, 2f);
         Destroy(this);
+        // Destroy takes effect at the end of the frame; more fixed steps may come before it.
+        enabled = false;
     }
 
     private void Explosion()

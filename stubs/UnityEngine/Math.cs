@@ -232,6 +232,7 @@ namespace UnityEngine
         public static float Clamp01(float value) => Clamp(value, 0, 1);
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
         public static float Sign(float f) => f >= 0 ? 1 : -1;
+        public static int Abs(int value) => Math.Abs(value);
     }
 
     public static class Random

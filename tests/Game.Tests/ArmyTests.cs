@@ -67,6 +67,16 @@ namespace Game.Tests
             Assert.Contains("corpses 1", game.Run("show"));
             game.Run("wait 62");
             Assert.False(corpse);
+
+            // The order to attack ends the attacker's own order before it: an archmage's Blizzard.
+            var archmage = Creation.UnitNew(Play.Side(0).race.hero[1], Play.Side(0), new Vector3(40, 0, 10));
+            var gryphon = New(1, 4, 40, 12.5f);
+            var footman = New(1, 0, 46, 10);
+            game.Run("select 39.5 9.5 40.5 10.5", "press capability Blizzard", "click 40 11.5", "wait 0.6");
+            Assert.Equal(150 - 30, gryphon.health);
+            var at = footman.transform.position;
+            game.Run(FormattableString.Invariant($"click {at.x} {at.z}"), "wait 3");
+            Assert.Equal(150 - 30, gryphon.health);
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -51,6 +52,17 @@ namespace Game.Tests
                 // The army it trains then takes the player's base.
                 Assert.DoesNotContain("\n0 ", game.Run("wait 300", "show"));
             }
+        }
+
+        [Fact]
+        public void TheArmyMarchesOnTheFreeCellNearestAnEnemyMineOnAnySideOfIt()
+        {
+            Play.Match();
+            // The row of the player's mine (12,8) blocked from the mine to the map's edge.
+            for (int x = 12; x < Grid.width; x++) Info.map.grid[x, 8] = true;
+            var position = Task.Run(() => Play.Side(1).ai.army.AttackPosition());
+            Assert.True(position.Wait(5000));
+            Assert.Equal(new Vector3(11, 0, 8), position.Result);
         }
 
         [Fact]

@@ -262,6 +262,15 @@ namespace Game.Tests
             game.Run("wait 1");
             Assert.Equal(90, footman.health);
             Assert.InRange(Vector3.Distance(priest.transform.position, new Vector3(13, 0, 10)), 3, 3.4f);
+
+            // Beyond its attack range but within the spell's range, the paladin casts where it stands.
+            var at = paladin.transform.position;
+            var wounded = Spawn(0, "Footman", at.x, at.z - paladin.statistic.attackRange - paladin.statistic.size / 2);
+            wounded.health = 20;
+            Select(game, paladin);
+            game.Run("press capability Purified Light", "click " + Cell(wounded));
+            Assert.Equal(20 + 90, wounded.health);
+            Assert.Equal(at, paladin.transform.position);
         }
     }
 }
