@@ -55,14 +55,14 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheArmyMarchesOnTheFreeCellNearestAnEnemyMineOnAnySideOfIt()
+        public async Task TheArmyMarchesOnTheFreeCellNearestAnEnemyMineOnAnySideOfIt()
         {
             Play.Match();
             // The row of the player's mine (12,8) blocked from the mine to the map's edge.
             for (int x = 12; x < Grid.width; x++) Info.map.grid[x, 8] = true;
             var position = Task.Run(() => Play.Side(1).ai.army.AttackPosition());
-            Assert.True(position.Wait(5000));
-            Assert.Equal(new Vector3(11, 0, 8), position.Result);
+            Assert.Same(position, await Task.WhenAny(position, Task.Delay(5000)));
+            Assert.Equal(new Vector3(11, 0, 8), await position);
         }
 
         [Fact]
