@@ -57,7 +57,7 @@ public class Grid : MonoBehaviour {
 				}
 				for (int z = -minZ;z<=minZ;z++) {
 					int newZ = (int)point.y + z;
-					if (IsOutOfRangeZ(newZ) || (x != count && Mathf.Abs(z) != minZ)) {
+					if (IsOutOfRangeZ(newZ) || Mathf.Abs(z) != minZ) {
 						continue;
 					}
 					if (map.grid[newX, newZ]) {
