@@ -18,7 +18,9 @@ public class Making : MonoBehaviour {
 
 	void Update() {
 		// A site destroyed this frame stays until the frame ends; it must not die twice.
-		if (data.destruction) return;
+		if (data.destruction) {
+			return;
+		}
 		float baseHealthPerSecond = building.healthPerSecond;
 		float healthPerSecond = baseHealthPerSecond * Time.deltaTime;
 		health += healthPerSecond;
