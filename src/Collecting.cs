@@ -13,6 +13,8 @@ public class Collecting : MonoBehaviour
     public Data data;
 
     private ResourceCommon resource;
+    // The level counted in CollectStart, taken back by CollectRevoke.
+    private int countedLevel;
 
     [Header("State")]
     public int level = 1;
@@ -39,14 +41,14 @@ public class Collecting : MonoBehaviour
     private void CollectRevoke()
     {
         resource.AIRemove(data);
-        // The level must match the one counted in CollectStart so the +1 and -1 cancel.
-        data.contender.ResourceCollectStatusChange(resource.Type(), ActualLevel(), -1);
+        data.contender.ResourceCollectStatusChange(resource.Type(), countedLevel, -1);
     }
 
     public void CollectStart(ResourceCommon resource)
     {
         this.resource = resource;
-        data.contender.ResourceCollectStatusChange(resource.Type(), ActualLevel(), 1);
+        countedLevel = ActualLevel();
+        data.contender.ResourceCollectStatusChange(resource.Type(), countedLevel, 1);
         StartCoroutine(CollectProcess());
     }
 

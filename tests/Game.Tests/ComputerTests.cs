@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
@@ -124,6 +125,21 @@ namespace Game.Tests
             Assert.Equal(new[] { new Vector2(21, 40) }, Info.map.aiGoldMine[mine]);
             Assert.Equal(spots, Info.map.aiBuilding.Count);
             Assert.Contains("1 Castle 21,40", game.Run("wait 1", "show"));
+        }
+
+        [Fact]
+        public void AGoldExtractionDoneWhileTheCastleGathersLeavesOnlyItsOwnLevelOnceTheMineIsSpent()
+        {
+            var game = Play.Match(0);
+            var castle = Play.Find(1, "Castle");
+            var extraction = typeof(AI_Economy).GetField("goldExtraction", BindingFlags.NonPublic | BindingFlags.Instance);
+            int before = (int)extraction.GetValue(Economy);
+            castle.collecting.GetGoldMine().value = 1;
+            Play.Side(1).race.amelioration[0].Finish(castle);
+            // The spent mine takes back the level 1 its gathering counted; the research's 1 stays.
+            game.Run("wait 3");
+            Assert.False(castle.collecting.HaveResource());
+            Assert.Equal(before, (int)extraction.GetValue(Economy));
         }
     }
 }
