@@ -62,10 +62,9 @@ public class AI_Economy : MonoBehaviour
 
     public void Beginning(AIProductionInfo productionInfo)
     {
-        foreach (var o in productionInfo.productionTree)
+        foreach (var name in productionInfo.productionTree)
         {
-            string name = o;
-            ProductionTreeAdd(ai.contender.race.building.Where(o1 => o1.Name == name).Single());
+            ProductionTreeAdd(ai.contender.race.building.Where(o => o.Name == name).Single());
         }
 
         foodBuilding = ai.contender.race.building[2];
@@ -76,11 +75,11 @@ public class AI_Economy : MonoBehaviour
 
         unitPreferencesLength = productionInfo.unitPreferences.Length;
         unitPreferences = new float[--unitPreferencesLength];
-        float self = 0;
+        float sum = 0;
         for (int i = 0; i < unitPreferencesLength; i++)
         {
-            self += productionInfo.unitPreferences[i];
-            unitPreferences[i] = self;
+            sum += productionInfo.unitPreferences[i];
+            unitPreferences[i] = sum;
         }
 
         armyLimitTime = productionInfo.armyLimitTime.ToList();
@@ -222,9 +221,7 @@ public class AI_Economy : MonoBehaviour
                 return false;
             }
 
-            var x = ai.contender.PurchaseAvailability(drawnUnit.GetBuildingInfo());
-
-            if (x)
+            if (ai.contender.PurchaseAvailability(drawnUnit.GetBuildingInfo()))
             {
                 fab.ProductionNew(drawnUnit);
                 drawnUnit = null;
@@ -242,16 +239,16 @@ public class AI_Economy : MonoBehaviour
         var unitCategory = ai.contender.race.aiUnitCategory[i];
         foreach (var o in unitCategory.production)
         {
-            var aa = o as InformationCommon;
+            var information = o as InformationCommon;
 
-            if (!aa.Check(ai.contender)) continue;
+            if (!information.Check(ai.contender)) continue;
 
             Fabrication fab = ai.contender.abilitiesMethod.FabricationFree(buildingGroup[CapabilityProductionSearch(o)], o);
             if (!fab) continue;
 
-            var a = ai.contender.PurchaseAvailability(o.GetBuildingInfo());
+            var purchased = ai.contender.PurchaseAvailability(o.GetBuildingInfo());
 
-            if (a)
+            if (purchased)
             {
                 fab.ProductionNew(o);
             }
@@ -261,7 +258,7 @@ public class AI_Economy : MonoBehaviour
                 return true;
             }
 
-            return a || ai.Food() + o.GetBuildingInfo().food < foodLimitTarget;
+            return purchased || ai.Food() + o.GetBuildingInfo().food < foodLimitTarget;
         }
 
         return false;
@@ -354,17 +351,17 @@ public class AI_Economy : MonoBehaviour
         }
         else
         {
-            int self = 1;
+            int count = 1;
             if (data.fabrication)
             {
-                foreach (var aa in data.fabrication.queue)
+                foreach (var production in data.fabrication.queue)
                 {
-                    ProductionTreeInsert(aa, true);
+                    ProductionTreeInsert(production, true);
                 }
-                self += data.fabrication.queue.Count();
+                count += data.fabrication.queue.Count;
             }
             ProductionTreeInsert(data.GetBuilding(), false);
-            productionTreeId -= self;
+            productionTreeId -= count;
         }
 
         list.Add(data.transform.position.ToVector2() + PositionChange(data.statistic));
@@ -395,7 +392,7 @@ public class AI_Economy : MonoBehaviour
 
         buildingProducing.Add(data);
 
-        ProductioTreenRemove();
+        ProductionTreeRemove();
 
         return true;
     }
@@ -426,7 +423,7 @@ public class AI_Economy : MonoBehaviour
         if (fab)
         {
             fab.ProductionNew(production);
-            ProductioTreenRemove();
+            ProductionTreeRemove();
         }
 
         return fab;
@@ -471,7 +468,7 @@ public class AI_Economy : MonoBehaviour
         productionTreeChecked.Insert(id, result);
     }
 
-    private void ProductioTreenRemove()
+    private void ProductionTreeRemove()
     {
         if (!productionProgressCheck) return;
         productionTree.RemoveAt(productionId);

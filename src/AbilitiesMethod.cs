@@ -271,12 +271,12 @@ public class AbilitiesMethod : MonoBehaviour {
 
     void DivineProtection() {
         foreach(Data data in Main.ArmyUnitInRange(new Main.Team(contender), source.Position(), 8)) {
-            EffectAdd(new Effect_Immorality(), data, SpellValue(), 0, 3.292f);
+            EffectAdd(new Effect_Immortality(), data, SpellValue(), 0, 3.292f);
         }
     }
 
     void HolyShield() {
-        EffectAdd(new Effect_Immorality(), source, SpellValue(), 0, 0);
+        EffectAdd(new Effect_Immortality(), source, SpellValue(), 0, 0);
     }
 
     SpellParticle SpellParticleCreate(SpellAction spell, Data data, Vector3 position) {

@@ -46,16 +46,16 @@ public class Barrier : SpellParticle
 
     void OnTriggerEnter(Collider collider)
     {
-        var info = collider.GetComponent<Data>();
-        if (!Info.SameTeam(info, this.info.contender))
-            EffectAdd(info);
+        var data = collider.GetComponent<Data>();
+        if (!Info.SameTeam(data, info.contender))
+            EffectAdd(data);
     }
 
     void OnTriggerExit(Collider collider)
     {
-        var info = collider.GetComponent<Data>();
-        if (target.Contains(info))
-            EffectRemove(info);
+        var data = collider.GetComponent<Data>();
+        if (target.Contains(data))
+            EffectRemove(data);
     }
 
 

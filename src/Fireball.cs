@@ -27,9 +27,9 @@ public class Fireball : SpellParticle
 
     void OnTriggerEnter(Collider collider)
     {
-        var info = collider.GetComponent<Data>();
-        if (!Info.SameTeam(info, this.info.contender))
-            Explosion(info);
+        var data = collider.GetComponent<Data>();
+        if (!Info.SameTeam(data, info.contender))
+            Explosion(data);
     }
 
 
@@ -47,10 +47,10 @@ public class Fireball : SpellParticle
 
         if (explosion)
         {
-            var script = transform.GetChild(0);
+            var child = transform.GetChild(0);
 
-            script.gameObject.SetActive(true);
-            script.GetComponent<SpellParticle>().Beginning(info, spell, 0.1f);
+            child.gameObject.SetActive(true);
+            child.GetComponent<SpellParticle>().Beginning(info, spell, 0.1f);
         }
     }
 }

@@ -66,42 +66,42 @@ public class General : MonoBehaviour
             int i = 0;
             item.production = new Production[source.Length];
 
-            foreach (var item2 in source)
+            foreach (var production in source)
             {
                 item.production[i] = new Production();
-                item.production[i++].production = item2;
+                item.production[i++].production = production;
             }
 
-            foreach (var item2 in item.building)
-                AssigmentCommonGenerate(item2, item);
+            foreach (var building in item.building)
+                AssigmentCommonGenerate(building, item);
 
-            foreach (var item2 in item.unit)
-                AssigmentCommonGenerate(item2, item);
+            foreach (var unit in item.unit)
+                AssigmentCommonGenerate(unit, item);
 
-            foreach (var item2 in item.hero)
+            foreach (var hero in item.hero)
             {
                 var capability = new ICapability[4];
 
                 for (int i2 = 0; i2 < 4; i2++)
-                    capability[i2] = item2.spell[i2];
+                    capability[i2] = hero.spell[i2];
 
-                item2.capability = capability;
+                hero.capability = capability;
             }
 
-            foreach (var item2 in item.aiUnitCategory)
+            foreach (var category in item.aiUnitCategory)
             {
                 i = 0;
-                var array = new IProduction[item2.name.Length];
+                var array = new IProduction[category.name.Length];
 
-                foreach (var item31 in item2.name)
-                    foreach (var item32 in item.unit)
-                        if (item32.Name == item31)
+                foreach (var name in category.name)
+                    foreach (var unit in item.unit)
+                        if (unit.Name == name)
                         {
-                            array[i++] = item32;
+                            array[i++] = unit;
                             break;
                         }
 
-                item2.production = array;
+                category.production = array;
             }
         }
     }
@@ -178,11 +178,11 @@ public class General : MonoBehaviour
             return;
 
         var prefab = statistic.prefab.transform;
-        var detectProjection = prefab.Find("Detektor");
+        var detector = prefab.Find("Detektor");
 
-        if (detectProjection)
+        if (detector)
         {
-            var collider = detectProjection.GetComponent<CapsuleCollider>();
+            var collider = detector.GetComponent<CapsuleCollider>();
             collider.radius = statistic.attackRange + range;
 
             statistic.attackAir = collider.gameObject.layer == 14;
@@ -261,22 +261,20 @@ public class General : MonoBehaviour
     {
         var result = new ICapability[amount];
 
-        var q = 0;
-
-        q = CapabilityArrayCommon(result, race.ability, statistic.ability, q);
-        CapabilityArrayCommon(result, race.production, statistic.production, q);
+        int index = CapabilityArrayCommon(result, race.ability, statistic.ability, 0);
+        CapabilityArrayCommon(result, race.production, statistic.production, index);
 
         statistic.capability = result;
 
-        return q;
+        return index;
     }
 
-    int CapabilityArrayCommon(ICapability[] result, ICapability[] capability, string[] array, int q)
+    int CapabilityArrayCommon(ICapability[] result, ICapability[] capability, string[] array, int index)
     {
         for (int i = 0; i < array.Length; i++)
-            result[q++] = capability.Where(o => o.GetInformation().Name == array[i]).Single();
+            result[index++] = capability.Where(o => o.GetInformation().Name == array[i]).Single();
 
-        return q;
+        return index;
     }
 
 

@@ -32,10 +32,10 @@ public class Grid : MonoBehaviour {
 		GetIntAxis(position, out posX, out posZ);
 		// The footprint starts at -size/3 with integer division: size 3 covers offsets -1..1, size
 		// 4 covers -1..2 and size 2 covers 0..1.
-		int transform = -size / 3;
-		size += transform;
-		for (int i = transform;i<size;i++) {
-			for (int j = transform;j<size;j++) {
+		int offset = -size / 3;
+		size += offset;
+		for (int i = offset;i<size;i++) {
+			for (int j = offset;j<size;j++) {
 				if (GridCheck(new Vector3(i + posX, 0, j + posZ))) {
 					return true;
 				}
@@ -80,10 +80,10 @@ public class Grid : MonoBehaviour {
 		if (grid == null) {
 			grid = map.grid;
 		}
-		int transform = -size / 3;
-		size += transform;
-		for (int i = transform;i<size;i++) {
-			for (int j = transform;j<size;j++) {
+		int offset = -size / 3;
+		size += offset;
+		for (int i = offset;i<size;i++) {
+			for (int j = offset;j<size;j++) {
 				grid[i + posX, j + posZ] = result;
 			}
 		}

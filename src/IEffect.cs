@@ -9,7 +9,7 @@ public interface IEffect
     void EffectRemove(Data data, float value);
 }
 
-public class Effect_Immorality : IEffect
+public class Effect_Immortality : IEffect
 {
     public bool EffectAdd(Data data, float value)
     {
