@@ -62,12 +62,12 @@ public class Creation : MonoBehaviour
 
     public static Data New(StatisticCommon statistic, Contender contender, Vector3 position)
     {
-        var dataNew = (Instantiate(statistic.prefab, position, Quaternion.identity) as GameObject);
+        var gameObject = Instantiate(statistic.prefab, position, Quaternion.identity);
 
-        dataNew.GetComponentInChildren<Renderer>().material = statistic.material[contender.contenderId];
-        dataNew.name = statistic.prefab.name;
+        gameObject.GetComponentInChildren<Renderer>().material = statistic.material[contender.contenderId];
+        gameObject.name = statistic.prefab.name;
 
-        var data = dataNew.GetComponent<Data>();
+        var data = gameObject.GetComponent<Data>();
 
         data.Beginning(contender, statistic);
 
@@ -81,7 +81,7 @@ public class Creation : MonoBehaviour
         var position = transform.position;
         var rotation = transform.rotation;
 
-        var body = Instantiate(Environment.environment.corpse, position, rotation) as GameObject;
+        var body = Instantiate(Environment.environment.corpse, position, rotation);
 
         body.GetComponent<Corpse>().Beginning(contender, unit);
     }

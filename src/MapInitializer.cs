@@ -25,22 +25,19 @@ public class MapInitializer : MonoBehaviour
         Grid.width = map.width;
 
         map.aiGoldMine = new Dictionary<GoldMine, List<Vector2>>();
-        int v = goldPosition.Length;
-        for (int i = 0; i < v; i++)
+        for (int i = 0; i < goldPosition.Length; i++)
         {
             map.aiGoldMine.Add(map.goldMine[i], goldPosition[i].list);
         }
 
         map.grid = new bool[map.width, map.height];
 
-        int self = 0;
-        int w = map.width;
-        for (int i = 0; i < w; i++)
+        int index = 0;
+        for (int i = 0; i < map.width; i++)
         {
-            int h = map.height;
-            for (int j = 0; j < h; j++)
+            for (int j = 0; j < map.height; j++)
             {
-                map.grid[i, j] = grid[self++];
+                map.grid[i, j] = grid[index++];
             }
         }
 
@@ -84,9 +81,8 @@ public class MapInitializer : MonoBehaviour
             self.resources = new Price(200, 50);
 
             var array = self.race.building.Concat<StatisticCommon>(self.race.unit).Concat(self.race.hero).ToArray();
-            int arrayLength = array.Length;
-            self.upgrade = new Upgrade[arrayLength];
-            for (int j = 0; j < arrayLength; j++)
+            self.upgrade = new Upgrade[array.Length];
+            for (int j = 0; j < array.Length; j++)
             {
                 self.upgrade[j] = new Upgrade(array[j]);
             }
