@@ -77,8 +77,7 @@ public class Attack : MonoBehaviour
     {
         Data dataNow = target;
         target = AttackSearch();
-        bool move = dataNow != target;
-        return move;
+        return dataNow != target;
     }
 
     public void AttackPreparing()

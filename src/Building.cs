@@ -50,9 +50,7 @@ public class Building: StatisticCommon, ICapability, IEconomy, IProduction
     
     public override bool Check(Data data)
     {
-        bool inQueue = !data.fabrication.queue.Contains(this);
-
-        return inQueue && base.Check(data);
+        return !data.fabrication.queue.Contains(this) && base.Check(data);
     }
 
     public void CapabilityStart(AbilitiesMethod abilitiesMethod, Contender contender)

@@ -54,7 +54,7 @@ public class Collecting : MonoBehaviour
 
     public GoldMine GetGoldMine()
     {
-        return (GoldMine)(object)resource;
+        return (GoldMine)resource;
     }
 
     public bool HaveResource()

@@ -283,7 +283,7 @@ public class Contender : MonoBehaviour {
     void FormationDirection(Vector3 start, Vector3 target, out Vector2 down, out Vector2 right, int amount) {
         Transform transform = Info.objectEmpty;
         if(amount > 1) {
-            transform.position = (Vector3)Info.grid.path[amount - 2];
+            transform.position = Info.grid.path[amount - 2];
         }
         else {
             transform.position = start;

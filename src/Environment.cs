@@ -127,7 +127,7 @@ public class Environment : MonoBehaviour
 
     public static void Explosion(GameObject explosion, Vector3 position, float radius)
     {
-        var gameObject = Instantiate(explosion, position, Quaternion.identity) as GameObject;
+        var gameObject = Instantiate(explosion, position, Quaternion.identity);
 
         environment.StartCoroutine(environment.ExplosionCoroutine(gameObject.transform, radius));
     }
@@ -162,7 +162,7 @@ public class Environment : MonoBehaviour
 
         if (Main.IsVisible(gameObject))
         {
-            var fall = (Instantiate(tree, position, Quaternion.Euler(0f, 180f, 0f)) as GameObject).transform.GetChild(0);
+            var fall = Instantiate(tree, position, Quaternion.Euler(0f, 180f, 0f)).transform.GetChild(0);
 
             float sides = Random.Range(0.2f, 0.8f) * Main.RandomSign();
             float front = Random.Range(0.2f, 0.8f) * Main.RandomSign();

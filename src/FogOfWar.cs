@@ -96,7 +96,7 @@ public class FogOfWar : MonoBehaviour
         int q, w;
         Grid.GetIntAxis(point, out q, out w);
 
-        var addition = (int)((point.z - (float)w) * 2f);
+        var addition = (int)((point.z - w) * 2f);
 
         typeB.Set(result);
         Reveal(typeB, size, q, w, addition);

@@ -118,24 +118,18 @@ public class General : MonoBehaviour
         {
             int i = 0;
 
+            foreach (var item in raceItem.building)
             {
-                Building item;
+                item.building = true;
 
-                foreach (var item2 in raceItem.building)
-                {
-                    item = item2;
-                    item.building = true;
+                AssigmentCommon(item, raceItem, 0f);
 
-                    AssigmentCommon(item, raceItem, 0f);
-
-                    item.gridSize = (int)(item.prefab.GetComponent<CapsuleCollider>().radius * 2f);
-                    item.healthPerSecond = item.health / item.buildingInfo.time;
-                    item.attackBreak = 0f;
-                    item.attackBreak = item.attackTime;
-                    item.attackTime = 0f;
-                    item.modernization = raceItem.building.Any(o => o.production.Contains(item.Name));
-                    item.groupId = i++;
-                }
+                item.gridSize = (int)(item.prefab.GetComponent<CapsuleCollider>().radius * 2f);
+                item.healthPerSecond = item.health / item.buildingInfo.time;
+                item.attackBreak = item.attackTime;
+                item.attackTime = 0f;
+                item.modernization = raceItem.building.Any(o => o.production.Contains(item.Name));
+                item.groupId = i++;
             }
 
             foreach (var item in raceItem.unit.Concat(raceItem.hero))

@@ -106,8 +106,7 @@ public class Grid : MonoBehaviour {
 		List <float> listaDystans = new List<float>();
 		List <int> listaTworca = new List<int>();
 		int id = 0;
-		bool[,] grid = new bool[map.width, map.height];
-		grid = (bool[,])map.grid.Clone();
+		bool[,] grid = (bool[,])map.grid.Clone();
 		// Clearing a building enemy's footprint in the copy lets the search enter it and reach the
 		// target.
 		if (enemy != null && enemy.statistic.building) {

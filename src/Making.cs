@@ -21,8 +21,7 @@ public class Making : MonoBehaviour {
 		if (data.destruction) {
 			return;
 		}
-		float baseHealthPerSecond = building.healthPerSecond;
-		float healthPerSecond = baseHealthPerSecond * Time.deltaTime;
+		float healthPerSecond = building.healthPerSecond * Time.deltaTime;
 		health += healthPerSecond;
 		model.position = Vector3.Lerp(start, target, health / building.health);
 		if (health >= building.health) {

@@ -107,7 +107,7 @@ public class Movement : MonoBehaviour
         while (objectFollow)
         {
             Vector3 target = objectFollow.target;
-            Vector3 direction = Main.Vector3Direction(transform.position, target) * 1;
+            Vector3 direction = Main.Vector3Direction(transform.position, target);
 
             if (FollowNotFarEnough() || !Info.grid.PathFind(transform.position, target - direction, null))
             {

@@ -57,7 +57,7 @@ public class Player : MonoBehaviour
 		Vector3 size = Main.Vector3DiffrenceAbs(point1, point);
 		size.y = 5;
 		point.y = 5;
-		Collider[] result = Physics.OverlapBox(point, size, Quaternion.identity, (int)layer);
+		Collider[] result = Physics.OverlapBox(point, size, Quaternion.identity, layer);
 		Data[] data = new Data[result.Length];
 		int index = 0;
 		foreach (Collider item in result)
@@ -267,7 +267,7 @@ public class Player : MonoBehaviour
 			bool check =
 				Info.grid.GridCheck(t) ||
 				Info.fogOfWar.Check(t) ||
-				Physics.CheckSphere(t, .45f, (int)Info.general.layerBuildingBlockade);
+				Physics.CheckSphere(t, .45f, Info.general.layerBuildingBlockade);
 			//Sprawdzenie dostępności
 			if (check) result = false;
 			sr.color = colors[check.ToInt()];
