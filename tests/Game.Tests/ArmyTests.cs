@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // Jobs 4, 5 and 6: select, move and fight.
+    // Select, move and fight.
     public class ArmyTests
     {
         const string Army = "groups Priest x1 (chosen), Archer x2, Catapult x1, Footman x3, Gryphon x1\n";

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // Job 13: the computer plays its plan; then the plan's targets over time, the production tree's
+    // The computer plays its plan; then the plan's targets over time, the production tree's
     // order and requirements, and what a building site lost while it rises gives back.
     public class ComputerTests
     {

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // Jobs 7 to 11: build, gather, train, rally point, research and modernise; then the price, the
+    // Build, gather, train, rally point, research and modernise; then the price, the
     // requirement checks and the production queue they rest on.
     public class EconomyTests
     {

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // Job 12: heroes, their levels and every spell, cast through the capability icons.
+    // Heroes, their levels and every spell, cast through the capability icons.
     public class HeroTests
     {
         // A unit made as training makes it.

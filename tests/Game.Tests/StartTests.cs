@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // Jobs 1, 2, 3 and 14: the menu, starting a match, the match's start and the pause.
+    // The menu, starting a match, the match's start and the pause.
     public class StartTests
     {
         [Fact]
