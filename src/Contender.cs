@@ -80,8 +80,8 @@ public class Contender : MonoBehaviour {
         foreach(Movement unit in army) {
             Vector2 position = formation[current++];
             Vector3 delta = point + (Vector3)(position.x * right) + (Vector3)(position.y * down);
-            Vector2 vector2 = new Vector2(Mathf.Round(delta.x), Mathf.Round(delta.y));
-            if(Grid.IsOutOfRange(vector2)) {
+            Vector2 cell = new Vector2(Mathf.Round(delta.x), Mathf.Round(delta.y));
+            if(Grid.IsOutOfRange(cell)) {
                 delta = point;
             }
             List<Vector2> currentPath = new List<Vector2>(path);

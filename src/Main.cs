@@ -173,16 +173,16 @@ public static class Main {
 	}
 
 	public static Vector3 Vector3Diffrence(Vector3 start, Vector3 target) {
-		Vector3 target2 = target - start;
+		Vector3 difference = target - start;
 		// Flattening y makes this the horizontal offset; Vector3Direction normalises it, giving
 		// zero when start and target share x and z.
-		target2.y = 0;
-		return target2;
+		difference.y = 0;
+		return difference;
 	}
 
 	public static Vector3 Vector3DiffrenceAbs(Vector3 start, Vector3 target) {
-		Vector3 target2 = Vector3Diffrence(start, target);
-		return new Vector3(target2.x.Abs(), 0, target2.z.Abs());
+		Vector3 difference = Vector3Diffrence(start, target);
+		return new Vector3(difference.x.Abs(), 0, difference.z.Abs());
 	}
 
 	public static Vector3 Vector3Direction(Vector3 start, Vector3 target) {
